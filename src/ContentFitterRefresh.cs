@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ContentFitterRefresh : MonoBehaviour
+{
+    void Awake() {
+        RefreshContentFitters();
+	}
+
+	public void RefreshContentFitters() {
+        RectTransform t = transform as RectTransform;
+        RefreshContentFitter(t);
+	}
+
+	private void RefreshContentFitter(RectTransform transform) {
+		if (transform == null || !transform.gameObject.activeSelf) {
+			return;
+		}
+
+		foreach (RectTransform child in transform) {
+			RefreshContentFitter(child);
+		}
+
+        LayoutGroup layoutGroup = transform.GetComponent<LayoutGroup>();
+		ContentSizeFitter contentSizeFitter = transform.GetComponent<ContentSizeFitter>();
+		if (layoutGroup != null) {
+			layoutGroup.SetLayoutHorizontal();
+			layoutGroup.SetLayoutVertical();
+		}
+		if (contentSizeFitter != null) {
+			LayoutRebuilder.ForceRebuildLayoutImmediate(transform);
+		}
+	}
+}
