@@ -2,6 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+public delegate void CompletionPercentageDisplayer(float pPercentage);
+
 public class ClusterHierarchy<T>
 {
 	public Cluster<T>[] nodes;
