@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using SimpleJSON;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -156,6 +156,11 @@ namespace UnityEngine
             return mComponents.FirstOrDefault(c => pType.IsInstanceOfType(c));
         }
 
+        public T[] GetComponents<T>()
+        {
+            return mComponents.OfType<T>().ToArray();
+        }
+
         public T GetComponentInChildren<T>(bool pIncludeInactive = false)
         {
             return GetComponentsInChildren<T>(pIncludeInactive).FirstOrDefault();
@@ -185,6 +190,11 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return gameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>(bool pIncludeInactive = false)

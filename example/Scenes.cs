@@ -1,0 +1,76 @@
+// The host's part: builds the scene objects and prefabs that the scripts look up or bind (Unity scenes and prefabs are not written).
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    public static GameObject Load(string pScene, string pStartUrl = null)
+    {
+        Engine.Reset();
+        SceneManager.LoadScene(pScene);
+        GameObject lCanvas = New("Canvas", null);
+        ((RectTransform)lCanvas.transform).sizeDelta = new Vector2(1080, 1920);
+        switch (pScene)
+        {
+            case "Login":
+                Login(lCanvas.transform);
+                break;
+            default:
+                throw new ArgumentException("Unknown scene " + pScene + " (Login, Departemental, Vertikal)");
+        }
+        Engine.RunUntilIdle();
+        return lCanvas;
+    }
+
+    private static GameObject New(string pName, Transform pParent, params Type[] pComponents)
+    {
+        GameObject lGo = new GameObject(pName);
+        lGo.transform.SetParent(pParent);
+        foreach (Type lType in pComponents)
+        {
+            lGo.AddComponent(lType);
+        }
+        return lGo;
+    }
+
+    private static T Add<T>(string pName, Transform pParent) where T : Component
+    {
+        return New(pName, pParent, typeof(T)).GetComponent<T>();
+    }
+
+    private static Text Label(Transform pParent, string pName, string pText)
+    {
+        Text lText = Add<Text>(pName, pParent);
+        lText.text = pText;
+        return lText;
+    }
+
+    private static Button Button(Transform pParent, string pName, string pLabel)
+    {
+        Button lButton = New(pName, pParent, typeof(Image), typeof(Button)).GetComponent<Button>();
+        Label(lButton.transform, "Text", pLabel);
+        return lButton;
+    }
+
+    private static GameObject Line(Transform pParent, string pName, out Dropdown pDropdown)
+    {
+        GameObject lLine = New(pName + "Line", pParent);
+        Label(lLine.transform, "Label", pName);
+        pDropdown = Add<Dropdown>(pName + "DD", lLine.transform);
+        return lLine;
+    }
+
+    private static void Login(Transform pCanvas)
+    {
+        GetBoProject lLogin = New("Login", pCanvas).AddComponent<GetBoProject>();
+        lLogin.Mail = Add<InputField>("Mail", lLogin.transform);
+        lLogin.Password = Add<InputField>("Password", lLogin.transform);
+        lLogin.LogButton = Button(lLogin.transform, "LogButton", "Log");
+        lLogin.ProjectLine = Line(lLogin.transform, "Project", out lLogin.ProjectDD);
+        lLogin.ConfigLine = Line(lLogin.transform, "Config", out lLogin.ConfigDD);
+        lLogin.InstallLine = Line(lLogin.transform, "Install", out lLogin.InstallDD);
+        lLogin.StartButton = Button(lLogin.transform, "StartButton", "Start");
+    }
+}
