@@ -17,6 +17,9 @@ public static class Scenes
             case "Login":
                 Login(lCanvas.transform);
                 break;
+            case "Departemental":
+                Departemental(lCanvas.transform, pStartUrl ?? "departement");
+                break;
             default:
                 throw new ArgumentException("Unknown scene " + pScene + " (Login, Departemental, Vertikal)");
         }
@@ -33,6 +36,35 @@ public static class Scenes
             lGo.AddComponent(lType);
         }
         return lGo;
+    }
+
+    private static RectTransform Stretch(GameObject pGo)
+    {
+        RectTransform lRect = (RectTransform)pGo.transform;
+        lRect.anchorMin = Vector2.zero;
+        lRect.anchorMax = Vector2.one;
+        lRect.sizeDelta = Vector2.zero;
+        return lRect;
+    }
+
+    private static GameObject Prefab(string pName, params Type[] pComponents)
+    {
+        GameObject lPrefab = New(pName, null, pComponents);
+        Stretch(lPrefab);
+        Resources.Add(pName, lPrefab);
+        return lPrefab;
+    }
+
+    private static T App<T>(Transform pCanvas, string pStartUrl, Vector2 pMenuSize) where T : MenuManager
+    {
+        GameObject lApp = New("Application", null);
+        lApp.AddComponent<BaseApplication>().StartUrl = pStartUrl;
+        T lMenus = lApp.AddComponent<T>();
+        lMenus.MenuParent = New("Menus", pCanvas).transform;
+        ((RectTransform)lMenus.MenuParent).sizeDelta = pMenuSize;
+        lMenus.Trash = New("Trash", pCanvas).transform;
+        lMenus.Trash.gameObject.SetActive(false);
+        return lMenus;
     }
 
     private static T Add<T>(string pName, Transform pParent) where T : Component
@@ -72,5 +104,30 @@ public static class Scenes
         lLogin.ConfigLine = Line(lLogin.transform, "Config", out lLogin.ConfigDD);
         lLogin.InstallLine = Line(lLogin.transform, "Install", out lLogin.InstallDD);
         lLogin.StartButton = Button(lLogin.transform, "StartButton", "Start");
+    }
+
+    private static void Departemental(Transform pCanvas, string pStartUrl)
+    {
+        App<DepartementalMenuManager>(pCanvas, pStartUrl, new Vector2(1000, 1600));
+
+        GameObject lHome = Prefab("DptFirstMenuSelection", typeof(CanvasGroup), typeof(DptFirstMenuSelection));
+        Button(lHome.transform, "Previous", "<");
+        Button(lHome.transform, "Next", ">");
+        Stretch(New("GridButton", lHome.transform));
+
+        Label(Prefab("DptFirstFicheItem", typeof(Image), typeof(Button), typeof(DptFirstFicheItem)).transform, "Text", "");
+
+        GameObject lViewport = New("Viewport", Prefab("DptMenuList", typeof(CanvasGroup), typeof(DptMenuList)).transform);
+        Stretch(lViewport);
+        RectTransform lContent = (RectTransform)New("Content", lViewport.transform).transform;
+        lContent.anchorMin = lContent.anchorMax = lContent.pivot = new Vector2(0, 1);
+
+        GameObject lItem = Prefab("DptFicheListItem", typeof(Button), typeof(DptFicheListItem));
+        GameObject lWhite = New("WhiteBackground", lItem.transform, typeof(CanvasGroup), typeof(Image));
+        GameObject lMask = New("MediaMask", lWhite.transform);
+        ((RectTransform)lMask.transform).sizeDelta = new Vector2(210, 134);
+        New("Image", lMask.transform, typeof(RawImage));
+        New("PinSquare", lItem.transform, typeof(Image));
+        Label(lItem.transform, "Text", "");
     }
 }

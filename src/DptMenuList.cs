@@ -71,7 +71,7 @@ public class DptMenuList : BaseListBehavior, IMenu<DptMenuListStyle, DptMenuList
 
         for (int i = 0; i < CurrentData.Children.Count; i++)
         {
-            IMenu<InfosEnum, InfosEnum> lItem = CreateItem(CurrentData.Children[i], lTr);
+            IMenu<InfosEnum, InfosEnum> lItem = CreateItem(CurrentData.Children[i]);
             mCurrentItems.Add(lItem);
             lItem.RectTr.pivot = new Vector2(0, 1);
             lItem.RectTr.anchorMin = new Vector2(0, 1);
