@@ -10,6 +10,7 @@ public class BaseApplication : MonoBehaviour
 
     public static JSONNode Config { get; private set; }
     public MenuManager MenuMgr { get; private set; }
+    public Disp3D Disp3D { get; } = new Disp3D();
 
     public static BaseApplication GetInstance()
     {

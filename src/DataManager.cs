@@ -26,6 +26,7 @@ public class DataNode
     public JSONNode ContentNode;
     public List<DataNode> Children = new List<DataNode>();
     public MenuBehaviour Behaviour;
+    public POI MapObject;
 }
 
 public class DataManager

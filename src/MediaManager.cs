@@ -1,5 +1,20 @@
 using System.IO;
+using SimpleJSON;
 using UnityEngine;
+
+public class MediaInfo
+{
+    public enum MediaType { Image, Video }
+
+    public string url;
+    public MediaType type;
+
+    public MediaInfo(JSONNode pNode)
+    {
+        url = pNode["url"];
+        type = MediaManager.GetInstance().IsVideo(url) ? MediaType.Video : MediaType.Image;
+    }
+}
 
 public class MediaManager
 {

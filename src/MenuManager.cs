@@ -11,7 +11,11 @@ public class MenuManager : MonoBehaviour
     public void NavigateTo(string pUrl)
     {
         DataNode lNode = DataManager.GetInstance().GetNode(pUrl);
-        if (lNode != null && !string.IsNullOrEmpty(lNode.Behaviour.MenuTemplate))
+        if (lNode == null)
+        {
+            Debug.LogWarning("No data at " + pUrl);
+        }
+        else if (!string.IsNullOrEmpty(lNode.Behaviour.MenuTemplate))
         {
             StartCoroutine(Navigate(lNode));
         }

@@ -41,6 +41,36 @@ public class VtkFicheServiceData : InfosEnum
     #endregion
 }
 
+public class VtkFicheServiceStyle : InfosEnum
+{
+    public override EnumerationType GetEnumType()
+    {
+        return EnumerationType.Style;
+    }
+    public override string GetRefClassName()
+    {
+        return "VtkFicheService";
+    }
+    public override MenuType GetMenuType()
+    {
+        return MenuType.Main;
+    }
+
+    public VtkFicheServiceStyle(string name, InfosType type, string desc) : base(name, type, desc, Template.Vertikal) { }
+    static public VtkFicheServiceStyle mainColor = new VtkFicheServiceStyle("VtkFicheService_mainColor", InfosType.Color, "Couleur principale de la fiche");
+    static public VtkFicheServiceStyle secondaryColor = new VtkFicheServiceStyle("VtkFicheService_secondaryColor", InfosType.Color, "Couleur secondaire de la fiche");
+    static public VtkFicheServiceStyle availabilityColorOpen = new VtkFicheServiceStyle("VtkFicheService_availabilityColorOpen", InfosType.Color, "Couleur de la disponibilité quand le service est ouvert");
+    static public VtkFicheServiceStyle availabilityColorClose = new VtkFicheServiceStyle("VtkFicheService_availabilityColorClose", InfosType.Color, "Couleur de la disponibilité quand le service est fermé");
+    static public VtkFicheServiceStyle cityIcon = new VtkFicheServiceStyle("VtkFicheService_cityIcon", InfosType.Image, "Icône de l'adresse");
+    static public VtkFicheServiceStyle description_phone = new VtkFicheServiceStyle("VtkFicheService_description_phone", InfosType.Image, "Icône du téléphone");
+    static public VtkFicheServiceStyle description_web = new VtkFicheServiceStyle("VtkFicheService_description_web", InfosType.Image, "Icône du site web");
+    static public VtkFicheServiceStyle description_opening = new VtkFicheServiceStyle("VtkFicheService_description_opening", InfosType.Image, "Icône de l'ouverture");
+    static public VtkFicheServiceStyle description_prices = new VtkFicheServiceStyle("VtkFicheService_description_prices", InfosType.Image, "Icône des prix");
+    static public VtkFicheServiceStyle description_language = new VtkFicheServiceStyle("VtkFicheService_description_language", InfosType.Image, "Icône des langues parlées");
+    static public VtkFicheServiceStyle dispoIcon = new VtkFicheServiceStyle("VtkFicheService_dispoIcon", InfosType.Image, "Icône de la disponibilité");
+    static public VtkFicheServiceStyle noMediaImage = new VtkFicheServiceStyle("VtkFicheService_noMediaImage", InfosType.Image, "Image affichée sans média");
+}
+
 public class VtkFicheService : MonoBehaviour, IMenu<VtkFicheServiceStyle, VtkFicheServiceData>, IResizable
 {
     private const int cCellWidth = 220;

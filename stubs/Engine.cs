@@ -163,7 +163,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool pIncludeInactive = false)
         {
-            return GetComponentsInChildren<T>(pIncludeInactive).FirstOrDefault();
+            return GetComponents<T>().Concat(transform.mChildren.SelectMany(c => c.gameObject.GetComponentsInChildren<T>(pIncludeInactive))).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool pIncludeInactive = false)

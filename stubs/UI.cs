@@ -104,7 +104,6 @@ namespace UnityEngine.UI
     public class ScrollRect : Behaviour
     {
         public RectTransform content;
-        public float horizontalNormalizedPosition { get; set; }
     }
 
     // Lays its active children out in a column, one under the other.
