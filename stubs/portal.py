@@ -37,6 +37,7 @@ class Handler(BaseHTTPRequestHandler):
         body = json.dumps(payload).encode('utf-8')
         self.send_response(status)
         self.send_header('Content-Type', 'application/json')
+        self.send_header('Connection', 'close')
         self.send_header('Content-Length', str(len(body)))
         self.end_headers()
         self.wfile.write(body)
