@@ -252,11 +252,6 @@ namespace UnityEngine
             pParent?.mChildren.Add(this);
         }
 
-        public Transform GetChild(int pIndex)
-        {
-            return mChildren[pIndex];
-        }
-
         public Transform Find(string pPath)
         {
             Transform lCurrent = this;
@@ -473,7 +468,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get { return Engine.TimeStep; } }
     }
 
     public static class Debug

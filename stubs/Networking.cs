@@ -37,8 +37,6 @@ namespace UnityEngine.Networking
 
         public Result result { get; private set; } = Result.InProgress;
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
 
         private UnityWebRequest(HttpMethod pMethod, string pUrl)
         {
@@ -71,15 +69,12 @@ namespace UnityEngine.Networking
             try
             {
                 using HttpResponseMessage lResponse = sClient.Send(mRequest);
-                responseCode = (long)lResponse.StatusCode;
                 downloadHandler.text = lResponse.Content.ReadAsStringAsync().Result;
                 result = lResponse.IsSuccessStatusCode ? Result.Success : Result.ProtocolError;
-                error = lResponse.IsSuccessStatusCode ? null : "HTTP/1.1 " + responseCode + " " + lResponse.ReasonPhrase;
             }
-            catch (Exception lException)
+            catch (HttpRequestException)
             {
                 result = Result.ConnectionError;
-                error = lException.Message;
             }
             return new UnityWebRequestAsyncOperation();
         }

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         private List<UnityAction> mListeners = new List<UnityAction>();
 
         public void AddListener(UnityAction pCall) { mListeners.Add(pCall); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke() { foreach (UnityAction lCall in mListeners.ToList()) lCall(); }
     }
 
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
         private List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> pCall) { mListeners.Add(pCall); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
         public void Invoke(T0 pArg) { foreach (UnityAction<T0> lCall in mListeners.ToList()) lCall(pArg); }
     }
 }
