@@ -26,9 +26,9 @@ public static class Kiosk
             string[] lWords = lLine.Trim().Split(' ', 2);
             string[] lArgs = lWords.Length > 1 ? lWords[1].Split(' ', 2) : new string[] { "" };
             GameObject lTarget = Find(lCanvas, lWords[0] == "click" ? lWords.Last() : lArgs[0]);
-            if (lWords[0] != "show" && (lTarget == null || lWords.Length == 1))
+            if (lWords[0] != "show" && (lTarget == null || lWords.Length == 1 || !new[] { "click", "type", "choose" }.Contains(lWords[0])))
             {
-                Console.WriteLine("No such object: " + lLine + " (commands: show, click NAME, type NAME TEXT, choose NAME INDEX)");
+                Console.WriteLine("Unknown command or object: " + lLine + " (commands: show, click NAME, type NAME TEXT, choose NAME INDEX)");
                 continue;
             }
             try

@@ -101,11 +101,6 @@ namespace UnityEngine
             }
             return pValue;
         }
-
-        public override string ToString()
-        {
-            return name;
-        }
     }
 
     public sealed class GameObject : Object
@@ -225,11 +220,6 @@ namespace UnityEngine
             Engine.Stop(c => c.mRoutine == pRoutine);
         }
 
-        public void StopCoroutine(Coroutine pRoutine)
-        {
-            Engine.Stop(c => c == pRoutine);
-        }
-
         public void StopAllCoroutines()
         {
             Engine.Stop(c => c.mOwner == this);
@@ -242,10 +232,10 @@ namespace UnityEngine
         [NonSerialized] internal List<Transform> mChildren = new List<Transform>();
 
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Transform parent { get { return mParent; } set { SetParent(value); } }
+        public Transform parent { get { return mParent; } }
         public int childCount { get { return mChildren.Count; } }
 
-        public void SetParent(Transform pParent, bool pWorldPositionStays = true)
+        public void SetParent(Transform pParent)
         {
             mParent?.mChildren.Remove(this);
             mParent = pParent;
