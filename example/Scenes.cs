@@ -207,9 +207,9 @@ public static class Scenes
         lFiche.EquipmentBloc = New("EquipmentBloc", lServices);
         Label(lFiche.EquipmentBloc.transform, "Text");
         lFiche.equipmentsGrid = (RectTransform)New("Grid", lFiche.EquipmentBloc.transform).transform;
-        lFiche.mediaView = Add<Image>("MediaView", lFiche.TabsContent[2].transform).rectTransform;
 
-        ScrollRect lViewer = New("MediaViewer", lFiche.transform, typeof(ScrollRect), typeof(VtkMediaViewer)).GetComponent<ScrollRect>();
+        ScrollRect lViewer = New("MediaViewer", lFiche.transform, typeof(Image), typeof(ScrollRect), typeof(VtkMediaViewer)).GetComponent<ScrollRect>();
+        lFiche.mediaView = (RectTransform)lViewer.transform;
         lViewer.content = (RectTransform)New("Content", lViewer.transform).transform;
         New("Paging", lViewer.transform, typeof(VtkPaging));
     }

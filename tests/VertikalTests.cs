@@ -30,6 +30,11 @@ public class VertikalTests
         return new Color((pRgb >> 16) / 255f, ((pRgb >> 8) & 255) / 255f, (pRgb & 255) / 255f);
     }
 
+    private static string[] Images(VtkFicheService pFiche)
+    {
+        return pFiche.mediaView.Find("Content").GetComponentsInChildren<RawImage>().Select(i => i.texture.name).ToArray();
+    }
+
     [Fact]
     public void AFullServiceShowsEveryBlocItsGridsMediasAvailabilityAndMap()
     {
@@ -40,7 +45,9 @@ public class VertikalTests
         Assert.Equal(new[] { "Wifi", "Parking", "Petit-déjeuner", "Animaux acceptés", "Navette gare" }, lFiche.servicesGrid.Cast<Transform>().Select(c => c.GetComponentInChildren<Text>(true).text));
         Assert.Equal(2, lFiche.equipmentsGrid.childCount);
         Assert.True(lFiche.TabsButton[2].gameObject.activeSelf);
-        Assert.Equal(new[] { "hotel", "lac" }, lFiche.transform.Find("MediaViewer/Content").GetComponentsInChildren<RawImage>().Select(i => i.texture.name));
+        Click("MédiasTab");
+        Assert.Equal(new[] { "hotel", "lac" }, Images(lFiche));
+        Assert.Equal(2, lFiche.mediaView.Find("Paging").childCount);
 
         bool lOpen = DateTime.Now.DayOfWeek != DayOfWeek.Sunday;
         Assert.Equal(lOpen ? "Ouvert" : "Fermé", lFiche.DispoTxt.text);
@@ -73,7 +80,7 @@ public class VertikalTests
         Assert.Equal("Refuge du Col", lFiche.TitleTxt.text);
         GameObject[] lHidden = { lFiche.TypeBloc, lFiche.CityBloc, lFiche.DescriptionTxt.gameObject, lFiche.PhoneBloc, lFiche.OpeningBloc, lFiche.PricingBloc,
                                  lFiche.LanguagesBloc, lFiche.DispoBloc, lFiche.WebBloc, lFiche.TabsButton[1].gameObject, lFiche.TabsButton[2].gameObject,
-                                 lFiche.transform.Find("MediaViewer").gameObject };
+                                 lFiche.mediaView.gameObject };
         Assert.All(lHidden, g => Assert.False(g.activeSelf, g.name));
         Assert.Equal(950f, lFiche.border_top.rect.width);
     }
@@ -100,6 +107,7 @@ public class VertikalTests
         Assert.Equal(VertikalMenuManager.sizeWithoutMap, lFiche.RectTr.rect.size);
         Assert.Same(lFiche.transform, lFiche.mediaView.parent);
         Assert.Equal(new Vector2(0, -220), lFiche.mediaView.anchoredPosition);
+        Assert.Equal(new[] { "hotel", "lac" }, Images(lFiche));
         Assert.Equal(new Vector2(0, -750), lFiche.tabs.anchoredPosition);
         Assert.Equal(610f, ((RectTransform)lFiche.tabs.Find("TabsContent")).rect.height);
         Assert.False(lFiche.TabsButton[2].gameObject.activeSelf);
@@ -108,6 +116,8 @@ public class VertikalTests
         Click("SwitchMap");
         Assert.Equal(VertikalMenuManager.sizeWithMap, Menus.CurrentSize);
         Assert.Same(lFiche.TabsContent[2].transform, lFiche.mediaView.parent);
+        Click("MédiasTab");
+        Assert.Equal(new[] { "hotel", "lac" }, Images(lFiche));
         Assert.Equal(new Vector2(0, -210), lFiche.tabs.anchoredPosition);
         Assert.Equal("Voir le détail :", lButton.text);
     }
