@@ -27,7 +27,7 @@ public class CoroutineObject : MonoBehaviour
             countByKey.Add(key, 0);
         }
         
-        mInstance.StartCoroutine(StartParallel_Coroutine(key, coroutine));
+        GetInstance().StartCoroutine(StartParallel_Coroutine(key, coroutine));
     }
 
     private static IEnumerator StartParallel_Coroutine(string key, IEnumerator coroutine)

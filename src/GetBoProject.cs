@@ -62,7 +62,7 @@ public class GetBoProject : MonoBehaviour
 
         InstallLine.SetActive(true);
         InstallDD.options = options;
-        StartButton.gameObject.SetActive(true);
+        StartButton.gameObject.SetActive(options.Count > 0);
     }
 
     void StartClick()
@@ -202,7 +202,8 @@ public class GetBoProject : MonoBehaviour
 
             ProjectDD.options = options;
 
-            StartCoroutine(GetConfigsAndInstall(IdByProject[options[0].text]));
+            if (options.Count > 0)
+                StartCoroutine(GetConfigsAndInstall(IdByProject[options[0].text]));
         }
         else
         {
@@ -245,7 +246,7 @@ public class GetBoProject : MonoBehaviour
             ConfigDD.options = options;
 
             List<Dropdown.OptionData> optionsInstall = new List<Dropdown.OptionData>();
-            foreach (string installName in IdByConfigsAndInstall[options[0].text].Keys)
+            foreach (string installName in options.Count > 0 ? IdByConfigsAndInstall[options[0].text].Keys : new Dictionary<string, string>().Keys)
             {
                 optionsInstall.Add(new Dropdown.OptionData(installName));
             }
@@ -253,7 +254,7 @@ public class GetBoProject : MonoBehaviour
             InstallLine.SetActive(true);
             InstallDD.options = optionsInstall;
             
-            StartButton.gameObject.SetActive(true);
+            StartButton.gameObject.SetActive(optionsInstall.Count > 0);
         }
         else
         {

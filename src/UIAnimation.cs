@@ -10,16 +10,17 @@ public abstract class UIAnimation
     public abstract IEnumerator DoAnimation();
 
     // Appelle pStep de 0 à 1 pendant pDuration après pDelay ; une durée nulle donne la valeur finale tout de suite.
-    protected IEnumerator Animate(float pDuration, float pDelay, Action<float> pStep)
+    protected IEnumerator Animate(float pDuration, float pDelay, Action<float> pStep, bool pUnscaledTime = false)
     {
-        float lStart = Time.time + pDelay;
-        while (Time.time < lStart)
+        Func<float> lNow = () => pUnscaledTime ? Time.unscaledTime : Time.time;
+        float lStart = lNow() + pDelay;
+        while (lNow() < lStart)
         {
             yield return null;
         }
-        while (Time.time - lStart < pDuration)
+        while (lNow() - lStart < pDuration)
         {
-            pStep((Time.time - lStart) / pDuration);
+            pStep((lNow() - lStart) / pDuration);
             yield return null;
         }
         pStep(1);
@@ -65,6 +66,7 @@ public class UIAnim_Sequence : UIAnim_Group
 public class UIAnim_ChangeAlphaGroup : UIAnimation
 {
     private float mDuration, mAlpha, mDelay;
+    private bool mUnscaledTime;
     private CanvasGroup mGroup;
 
     public UIAnim_ChangeAlphaGroup(float pDuration, RectTransform pTarget, float pAlpha, bool pUnscaledTime = false, float pDelay = 0)
@@ -72,13 +74,16 @@ public class UIAnim_ChangeAlphaGroup : UIAnimation
         mDuration = pDuration;
         mAlpha = pAlpha;
         mDelay = pDelay;
-        mGroup = pTarget.GetComponent<CanvasGroup>() ?? pTarget.gameObject.AddComponent<CanvasGroup>();
+        mUnscaledTime = pUnscaledTime;
+        mGroup = pTarget.GetComponent<CanvasGroup>();
+        if (mGroup == null)
+            mGroup = pTarget.gameObject.AddComponent<CanvasGroup>();
     }
 
     public override IEnumerator DoAnimation()
     {
         float lFrom = mGroup.alpha;
-        return Animate(mDuration, mDelay, t => mGroup.alpha = Mathf.Lerp(lFrom, mAlpha, t));
+        return Animate(mDuration, mDelay, t => mGroup.alpha = Mathf.Lerp(lFrom, mAlpha, t), mUnscaledTime);
     }
 }
 

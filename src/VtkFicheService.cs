@@ -529,6 +529,8 @@ public class VtkFicheService : MonoBehaviour, IMenu<VtkFicheServiceStyle, VtkFic
             mediaView.transform.SetParent(RectTr);
             mediaView.anchoredPosition3D = new Vector3(0, -220, 0);
             TabsButton[2].gameObject.SetActive(false);
+            if (TabsContent[2].activeSelf)
+                OnTabsButtonClick(0);
         }));
         seq.AddAnimation(new UIAnim_ChangeAlphaGroup(halfAnim / 2, mediaView, 1));
         group.AddAnimation(seq);

@@ -15,7 +15,7 @@ public class VtkQRPopup : MonoBehaviour
     {
         GameObject lGo;
         VtkQRPopup lPopup = (VtkQRPopup)Utils.CreateObjectWithInterface("VtkQRPopup", typeof(VtkQRPopup), out lGo);
-        lGo.transform.SetParent(BaseApplication.GetInstance().MenuMgr.MenuParent);
+        lGo.transform.SetParent(BaseApplication.GetInstance().MenuMgr.MenuParent, false);
         lPopup.Title.text = pTitle;
         lPopup.Title.color = pStyle.GetColor(VtkFicheServiceStyle.mainColor);
         lPopup.Url.text = pUrl;

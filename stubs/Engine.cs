@@ -242,6 +242,11 @@ namespace UnityEngine
             pParent?.mChildren.Add(this);
         }
 
+        public void SetParent(Transform pParent, bool pWorldPositionStays)
+        {
+            SetParent(pParent);
+        }
+
         public Transform Find(string pPath)
         {
             Transform lCurrent = this;
@@ -458,6 +463,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
+        public static float unscaledTime { get { return time; } }
     }
 
     public static class Debug

@@ -44,10 +44,10 @@ public class LoginTests : IClassFixture<Portal>
         Engine.RunUntilIdle();
     }
 
-    private string LogIn(string pPassword)
+    private string LogIn(string pPassword, string pMail = "demo@kiosk.example")
     {
         mCanvas = Scenes.Load("Login");
-        Get<InputField>("Mail").text = "demo@kiosk.example";
+        Get<InputField>("Mail").text = pMail;
         Get<InputField>("Password").text = pPassword;
         return Host.Logged(() =>
         {
@@ -71,8 +71,12 @@ public class LoginTests : IClassFixture<Portal>
     {
         LogIn("kiosk");
         Choose("ProjectDD", 1);
-        Assert.Equal(new[] { "Vitrine" }, Options("ConfigDD"));
+        Assert.Equal(new[] { "Vitrine", "Salon" }, Options("ConfigDD"));
         Assert.Equal(new[] { "Ecran vitrine" }, Options("InstallDD"));
+        Choose("ConfigDD", 1);
+        Assert.Empty(Options("InstallDD"));
+        Assert.Null(Kiosk.Find(mCanvas, "StartButton"));
+        Choose("ConfigDD", 0);
         Choose("ProjectDD", 0);
         Choose("ConfigDD", 1);
         Assert.Equal(new[] { "Table tactile" }, Options("InstallDD"));
@@ -96,6 +100,15 @@ public class LoginTests : IClassFixture<Portal>
         {
             File.WriteAllText(lPath, lShipped);
         }
+    }
+
+    [Fact]
+    public void AUserWithoutInstallationsGetsAnEmptyProjectList()
+    {
+        string lLog = LogIn("kiosk", "vide@kiosk.example");
+        Assert.DoesNotContain("Error", lLog);
+        Assert.Empty(Options("ProjectDD"));
+        Assert.Null(Kiosk.Find(mCanvas, "ConfigLine"));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -106,7 +107,7 @@ public class UtilityTests
     public void CoroutineObjectCountsTheParallelCoroutinesOfAKey()
     {
         Engine.Reset();
-        CoroutineObject.GetInstance();
+        typeof(CoroutineObject).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         CoroutineObject.StartCoroutineInParallel("load", WaitFrames(1));
         CoroutineObject.StartCoroutineInParallel("load", WaitFrames(5));
         Assert.Equal(2, CoroutineObject.GetParallelCoroutine("load"));

@@ -103,7 +103,10 @@ public class VertikalTests
         Assert.Equal("Voir le détail :", lButton.text);
         Assert.Same(lFiche.TabsContent[2].transform, lFiche.mediaView.parent);
 
+        Click("MédiasTab");
         Click("SwitchMap");
+        Assert.Equal(new[] { true, false, false }, lFiche.TabsContent.Select(c => c.activeSelf));
+        Assert.Equal(new[] { 0f, 475f, 475f }, new[] { lFiche.border_bottomLeft, lFiche.border_top, lFiche.border_bottomRight }.Select(b => b.rect.width));
         Assert.Equal(VertikalMenuManager.sizeWithoutMap, lFiche.RectTr.rect.size);
         Assert.Same(lFiche.transform, lFiche.mediaView.parent);
         Assert.Equal(new Vector2(0, -220), lFiche.mediaView.anchoredPosition);
