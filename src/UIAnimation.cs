@@ -40,7 +40,6 @@ public class UIAnim_Group : UIAnimation
     public override IEnumerator DoAnimation()
     {
         string lKey = "UIAnim_Group" + sGroupCount++;
-        CoroutineObject.GetInstance();
         foreach (UIAnimation lAnimation in mAnimations)
         {
             CoroutineObject.StartCoroutineInParallel(lKey, lAnimation.DoAnimation());
