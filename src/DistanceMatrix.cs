@@ -141,7 +141,7 @@ public class DistanceMatrix
 		}
 	}
 
-	public float GetDist0(int aIdx, int bIdx) {
+	public float GetMatrixDist(int aIdx, int bIdx) {
 		return dMatrix[aIdx][bIdx];
 	}
 
@@ -149,7 +149,7 @@ public class DistanceMatrix
 		return EuclideanDistance(aIdx, bIdx);
 	}
 
-	public int[] ComputeMinDistIndices0() {
+	public int[] ComputeMinDistIndicesFromMatrix() {
 		minDist = 9.999999e+6f;
 		minDistIndices[0] = -1;
 		minDistIndices[1] = -1;

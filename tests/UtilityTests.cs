@@ -45,7 +45,7 @@ public class UtilityTests
     {
         float[] lZeros = { 0, 0, 0 };
         DistanceMatrix lMatrix = new DistanceMatrix(new float[] { 0, 5, 6 }, lZeros, lZeros);
-        Assert.Equal(1f, lMatrix.GetDist0(1, 2));
+        Assert.Equal(1f, lMatrix.GetMatrixDist(1, 2));
         Assert.Equal(new[] { 2, 1 }, lMatrix.ComputeMinDistIndices());
 
         lMatrix.DeleteItem(2);
@@ -57,7 +57,7 @@ public class UtilityTests
 
         lMatrix.ComputeAllThreaded(new float[] { 0, 3 }, new float[] { 0, 4 }, new float[] { 0, 0 });
         Assert.True(SpinWait.SpinUntil(() => lMatrix.setupDone, 5000));
-        Assert.Equal(5f, lMatrix.GetDist0(0, 1));
+        Assert.Equal(5f, lMatrix.GetMatrixDist(0, 1));
 
         string lLog = Host.Logged(() => new DistanceMatrix(new float[2], new float[1], new float[2]));
         Assert.Contains("don't have the same size", lLog);
