@@ -111,12 +111,12 @@ public class DptFicheListItem : MonoBehaviour, IMenu<DptFicheListItemStyle, DptF
         }
 
         RawImage lImg = RectTr.Find("WhiteBackground/MediaMask/Image").gameObject.GetComponent<RawImage>();
-        string localVideoPath = MediaManager.GetInstance().GetThumbnailPath(lImagePath);
-        if (lImagePath != null && File.Exists(localVideoPath))
+        string lThumbnailPath = MediaManager.GetInstance().GetThumbnailPath(lImagePath);
+        if (lImagePath != null && File.Exists(lThumbnailPath))
         {
             lImg.color = new Color(1, 1, 1, 0);
 
-            yield return TexturesUtils.TextureFromFile_Coroutine(localVideoPath, lImg);
+            yield return TexturesUtils.TextureFromFile_Coroutine(lThumbnailPath, lImg);
             Utils.FitRectTr(RectTr.Find("WhiteBackground/MediaMask/Image").gameObject.GetComponent<RawImage>(), RectTr.Find("WhiteBackground/MediaMask").GetComponent<RectTransform>());
             float lStartTime = Time.time;
             float lTime = 0;
