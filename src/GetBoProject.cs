@@ -38,7 +38,7 @@ public class GetBoProject : MonoBehaviour
         StartButton.onClick.AddListener(StartClick);
 
         ProjectDD.onValueChanged.AddListener(ProjectChange);
-        ConfigDD.onValueChanged.AddListener(InstallChange);
+        ConfigDD.onValueChanged.AddListener(ConfigChange);
     }
 
     void LogonClick()
@@ -52,7 +52,7 @@ public class GetBoProject : MonoBehaviour
         StartCoroutine(GetConfigsAndInstall(IdByProject[IdByProject.Keys.ToList()[id]]));
     }
 
-    void InstallChange(int id)
+    void ConfigChange(int id)
     {
         List<Dropdown.OptionData> options = new List<Dropdown.OptionData>();
         foreach (string key in IdByConfigsAndInstall[IdByConfigsAndInstall.Keys.ToList()[id]].Keys)
@@ -154,10 +154,10 @@ public class GetBoProject : MonoBehaviour
     public IEnumerator Login(string mail, string password)
     {
         Debug.Log("Login");
-        WWWForm lfForm = new WWWForm();
-        lfForm.AddField("mail", mail);
-        lfForm.AddField("password", password);
-        UnityWebRequest lRequest = UnityWebRequest.Post("https://api.project-portal.example/login", lfForm);
+        WWWForm lForm = new WWWForm();
+        lForm.AddField("mail", mail);
+        lForm.AddField("password", password);
+        UnityWebRequest lRequest = UnityWebRequest.Post("https://api.project-portal.example/login", lForm);
         yield return lRequest.SendWebRequest();
 
         if (lRequest.result == UnityWebRequest.Result.Success)
