@@ -474,8 +474,8 @@ public class VtkFicheService : MonoBehaviour, IMenu<VtkFicheServiceStyle, VtkFic
         UIAnim_Group anim = new UIAnim_Group();
         anim.AddAnimation(new UIAnim_ChangeAlphaGroup(0.15f, RectTr, 1));
         yield return anim.DoAnimation();
-        foreach (RectTransform roundChild in GetComponentsInChildren<RectTransform>(true)) //optimisation oblige on ne calcule les layout qu'après
-            LayoutRebuilder.MarkLayoutForRebuild(roundChild);
+        foreach (RectTransform child in GetComponentsInChildren<RectTransform>(true)) //optimisation oblige on ne calcule les layout qu'après
+            LayoutRebuilder.MarkLayoutForRebuild(child);
     }
 
     public IEnumerator OnClose()
