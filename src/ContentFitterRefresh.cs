@@ -8,8 +8,7 @@ public class ContentFitterRefresh : MonoBehaviour
 	}
 
 	public void RefreshContentFitters() {
-        RectTransform t = transform as RectTransform;
-        RefreshContentFitter(t);
+        RefreshContentFitter(transform as RectTransform);
 	}
 
 	private void RefreshContentFitter(RectTransform transform) {

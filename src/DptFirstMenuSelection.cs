@@ -156,7 +156,7 @@ public class DptFirstMenuSelection : MonoBehaviour, IMenu<DptFirstMenuSelectionS
 
     private void OnItemClick(IMenu<InfosEnum, InfosEnum> pItem)
     {
-        string lUrl = (pItem.CurrentData).Url;
+        string lUrl = pItem.CurrentData.Url;
         BaseApplication.GetInstance().MenuMgr.NavigateTo(lUrl);
     }
 
@@ -164,7 +164,7 @@ public class DptFirstMenuSelection : MonoBehaviour, IMenu<DptFirstMenuSelectionS
     {
         for (int i = 0; i < mCurrentItems.Count; i++)
         {
-            (mCurrentItems[i].RectTr).SetParent(BaseApplication.GetInstance().MenuMgr.Trash);
+            mCurrentItems[i].RectTr.SetParent(BaseApplication.GetInstance().MenuMgr.Trash);
         }
     }
 

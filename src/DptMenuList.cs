@@ -67,8 +67,6 @@ public class DptMenuList : BaseListBehavior, IMenu<DptMenuListStyle, DptMenuList
 
         UpdateGridParamaters(RectTr.rect.size);
 
-        Transform lTr = RectTr.Find("Viewport/Content");
-
         for (int i = 0; i < CurrentData.Children.Count; i++)
         {
             IMenu<InfosEnum, InfosEnum> lItem = CreateItem(CurrentData.Children[i]);
