@@ -246,9 +246,12 @@ public class GetBoProject : MonoBehaviour
             ConfigDD.options = options;
 
             List<Dropdown.OptionData> optionsInstall = new List<Dropdown.OptionData>();
-            foreach (string installName in options.Count > 0 ? IdByConfigsAndInstall[options[0].text].Keys : new Dictionary<string, string>().Keys)
+            if (options.Count > 0)
             {
-                optionsInstall.Add(new Dropdown.OptionData(installName));
+                foreach (string installName in IdByConfigsAndInstall[options[0].text].Keys)
+                {
+                    optionsInstall.Add(new Dropdown.OptionData(installName));
+                }
             }
 
             InstallLine.SetActive(true);
